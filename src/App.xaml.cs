@@ -44,6 +44,9 @@ namespace DrateZa
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            string folderAppDataLocalJalvaTor = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MeldeVex", "JalvaTor");
+            Directory.CreateDirectory(folderAppDataLocalJalvaTor);
+            new Log().initLog4Net(folderAppDataLocalJalvaTor);
 
             if (e.Args.Count() >= 1)
             {

@@ -550,7 +550,7 @@ namespace DrateZa.Parsers
 						var headers = rows.Where(row => row.RowIndex.Value == 1);
 						// Row 1 supplies the column names. If the sheet has no row numbered 1, the
 						// table has no columns.
-						foreach (DocumentFormat.OpenXml.Spreadsheet.Cell c in headers.Descendants<DocumentFormat.OpenXml.Spreadsheet.Cell>())
+						foreach (DocumentFormat.OpenXml.Spreadsheet.Cell c in headers.SelectMany(row => row.Descendants<DocumentFormat.OpenXml.Spreadsheet.Cell>()))
 						{
 							// A repeated header name makes DataTable throw, which fails the whole
 							// import through the catch below.

@@ -1,4 +1,3 @@
-using HelpersLib;
 using DrateZa.Helpers;
 using System;
 using System.Collections.Generic;
@@ -170,6 +169,7 @@ namespace DrateZa.Parsers
                                 hostTemp.Fqdn = tag.Value;
                             }
 
+                        }
                             foreach (var reportItem in host.Elements("ReportItem"))
                             {
                                 Vulnerability vuln = new Vulnerability();
@@ -408,7 +408,6 @@ namespace DrateZa.Parsers
                                 vuln.Host_name = hostTemp.Host_name;
                                 hostTemp.AddVulnerability(vuln);
                             }
-                        }
 
                         hosts.Add(hostTemp);
                     }
@@ -528,6 +527,7 @@ namespace DrateZa.Parsers
                             test.Fqdn = tag.Value;
                         }
 
+                    }
                         foreach (var reportItem in host.Elements("ReportItem"))
                         {
                             Vulnerability vuln = new Vulnerability();
@@ -885,7 +885,6 @@ namespace DrateZa.Parsers
                             vuln.Host_name = test.Host_name;
                             test.AddVulnerability(vuln);
                         }
-                    }
 
                     hosts.Add(test);
                 }
