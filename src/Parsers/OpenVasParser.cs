@@ -260,8 +260,6 @@ namespace DrateZa.Parsers
                 }
             }
 
-            // The host created here receives no vulnerability: the finding that caused it is not
-            // added, so only later findings for the same host are kept.
             if (!foundHost)
             {
                 Host host = new Host();
@@ -271,6 +269,7 @@ namespace DrateZa.Parsers
                 host.Host_scan_started_iso = hostScanStarted;
                 host.Host_scan_ended = hostScanEnded;
                 host.Host_scan_ended_iso = hostScanEnded;
+                host.AddVulnerability(vuln);
 
                 hosts.Add(host);
             }
