@@ -17,7 +17,7 @@ namespace DrateZa.Helpers
                 return string.Empty;
             }
             string text = Regex.Replace(html, @"\s+", " ");
-            text = Regex.Replace(text, @"<\s*(br|/p|/div|/li|/h\d|/tr)\b[^>]*>", "\n", RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, @"<\s*(br|/p|/div|/h\d|/tr)\b[^>]*>", "\n", RegexOptions.IgnoreCase);
             text = Regex.Replace(text, @"<\s*li\b[^>]*>", "\n", RegexOptions.IgnoreCase);
             text = Regex.Replace(text, @"<[^>]*>", string.Empty);
             text = WebUtility.HtmlDecode(text);
