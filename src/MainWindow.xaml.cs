@@ -1,3 +1,5 @@
+using DrateZa.Pages;
+using DrateZa.Pages.Dashboard;
 using System.Windows;
 
 namespace DrateZa
@@ -7,7 +9,29 @@ namespace DrateZa
         public MainWindow()
         {
             InitializeComponent();
-            DataContext = new MainWindowViewModel();
+            MainWindowViewModel mainWindowViewModel = new MainWindowViewModel();
+            DataContext = mainWindowViewModel;
+
+            // A page inside a Frame does not inherit the window's DataContext, so each page gets its own.
+            VulnerabilitiesPage vulnerabilitiesPage = new VulnerabilitiesPage();
+            vulnerabilitiesPage.DataContext = mainWindowViewModel;
+            vulnerabilitiesFrame.Content = vulnerabilitiesPage;
+
+            DashboarAverageAgePageViewModel dashboardViewModel = new DashboarAverageAgePageViewModel();
+            dashboardViewModel.MainWindowViewModel = mainWindowViewModel;
+            DashboardAverageAgePage dashboardPage = new DashboardAverageAgePage();
+            dashboardPage.DataContext = dashboardViewModel;
+            dashboardFrame.Content = dashboardPage;
+
+            // The dashboard recomputes only when its Hosts are assigned, so it gets the main
+            // Hosts each time they change.
+            mainWindowViewModel.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "Hosts")
+                {
+                    dashboardViewModel.Hosts = mainWindowViewModel.Hosts;
+                }
+            };
         }
     }
 }

@@ -449,11 +449,18 @@ namespace DrateZa.Pages.Dashboard
 
         /// <summary>
         /// Adds each vulnerability to exactly one age band. The bands are 30 or less, 31 to 60, 61
-        /// to 90, 91 to 180, 181 to 365, and over 365. The counters are incremented, not reset, so
-        /// assigning Hosts a second time adds to the earlier totals.
+        /// to 90, 91 to 180, 181 to 365, and over 365. The counters start from zero on each
+        /// assignment of Hosts.
         /// </summary>
         private void loadVulnerabilitiesStatistics()
         {
+            NumberOfVulnerabilitiesNewerThan30Days = 0;
+            NumberOfVulnerabilitiesBetween30And60Days = 0;
+            NumberOfVulnerabilitiesBetween60And90Days = 0;
+            NumberOfVulnerabilitiesBetween90And180Days = 0;
+            NumberOfVulnerabilitiesBetween180And1Year = 0;
+            NumberOfVulnerabilitiesOlderThan1Year = 0;
+
             //Loop through all vulnerabilities
             foreach (Host host in Hosts)
             {
