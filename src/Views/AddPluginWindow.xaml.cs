@@ -10,5 +10,11 @@ namespace DrateZa.Views
             InitializeComponent();
             DataContext = new AddPluginViewModel();
         }
+
+        // The caller saves the plugin when the dialog closes with true.
+        private void Button_Click_Save(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
     }
 }
