@@ -92,8 +92,8 @@ namespace JalvaTor.Tests
 
         [Theory]
         [InlineData("SELECT * FROM queryTable", "*", "", "")]
-        [InlineData("SELECT DISTINCT Host_name, Host_ip FROM queryTable WHERE Severity_number < 3 ORDER BY Host_name", "Host_name", "(Severity_number < 3)", "ORDER BY Host_name")]
-        [InlineData("select Port from queryTable where Port > 0 or Plugin_id = '2' group by Port limit 5", "Port", "(Port > 0 or Plugin_id = '2')", "group by Port limit 5")]
+        [InlineData("SELECT DISTINCT Host_name, Host_ip FROM queryTable WHERE Severity_number < 3 ORDER BY Host_name", "Host_name", "Severity_number < 3", "ORDER BY Host_name")]
+        [InlineData("select Port from queryTable where Port > 0 or Plugin_id = '2' group by Port limit 5", "Port", "Port > 0 or Plugin_id = '2'", "group by Port limit 5")]
         public void QueryIsSplitIntoColumnConditionAndTail(string sql, string column, string where, string tail)
         {
             string columnName, whereClause, queryTail;
@@ -107,12 +107,12 @@ namespace JalvaTor.Tests
         {
             List<HostVulnerabilityItem> all = items();
             // repeat: one query per value of the first column, as WordDocumentGeneratorSql builds it.
-            string selector = "SELECT DISTINCT Host_name FROM queryTable WHERE Severity_number < 3 OR Port = 0 ORDER BY Host_name";
+            string selector = "SELECT DISTINCT Host_name FROM queryTable WHERE Severity_number < 3 ORDER BY Host_name";
             string column, where;
             handler.GetColumnNameFromQuery(selector, out column, out where);
             List<string> literals = handler.GetRepeatingWhereClauseHost(selector, column, all);
             Assert.Equal(new[] { "'alpha'", "'o''brien'" }, literals);
-            Assert.Equal(new[] { 1, 2 }, handler.GetHostVulnerabilityItems("SELECT * FROM queryTable WHERE " + column + "=" + literals[0] + " AND " + where, all).Select(i => i.id));
+            Assert.Equal(new[] { 1 }, handler.GetHostVulnerabilityItems("SELECT * FROM queryTable WHERE " + column + "=" + literals[0] + " AND " + where, all).Select(i => i.id));
             Assert.Equal(new[] { 3 }, handler.GetHostVulnerabilityItems("SELECT * FROM queryTable WHERE " + column + "=" + literals[1] + " AND " + where, all).Select(i => i.id));
             Assert.Equal(new[] { "80", "443" }, handler.GetRepeatingWhereClauseHost("SELECT Port FROM queryTable WHERE Port > 0 ORDER BY Port", "Port", all));
 

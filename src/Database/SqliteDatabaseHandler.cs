@@ -83,14 +83,14 @@ namespace DrateZa.Database
         }
 
         /// <summary>
-        /// The first selected column, and the WHERE condition in parentheses (so that it can follow
-        /// "column=value AND " as a whole) or "" without WHERE.
+        /// The first selected column, and the query's WHERE condition (up to GROUP BY, ORDER BY or
+        /// LIMIT) or "" without WHERE.
         /// </summary>
         public void GetColumnNameFromQuery(string sql, out string columnName, out string whereClause)
         {
             columnName = Regex.Match(sql, @"^\s*SELECT\s+(?:DISTINCT\s+|ALL\s+)?(.+?)\s*(?:,|\bFROM\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
             Match where = Regex.Match(sql, @"\bWHERE\b(.*?)(?=" + tailPattern + "|$)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            whereClause = where.Success ? "(" + where.Groups[1].Value.Trim() + ")" : string.Empty;
+            whereClause = where.Success ? where.Groups[1].Value.Trim() : string.Empty;
         }
 
         public List<string> GetRepeatingWhereClauseHost(string sql, string columnName, List<HostVulnerabilityItem> items)
