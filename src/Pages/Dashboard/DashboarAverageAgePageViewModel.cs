@@ -401,7 +401,7 @@ namespace DrateZa.Pages.Dashboard
                     foreach (Vulnerability vulnerability in host.Vulnerabilities)
                     {
                         //Calculate time as compared with the ending date
-                        if (DateTime.TryParseExact(vulnerability.Plugin_publication_date.ToString(), "yyyy/MM/dd",
+                        if (DateTime.TryParseExact(vulnerability.Plugin_publication_date, "yyyy/MM/dd",
                             CultureInfo.InvariantCulture, DateTimeStyles.None, out var publicationDate))
                         {
                             // Age in whole days from the publication date to the scan end date,
@@ -420,7 +420,7 @@ namespace DrateZa.Pages.Dashboard
 
                             //Error
                             ErrorOccurred = true;
-                            string message = $"Vulnerability plugin publication date is not recognized as a valid date. Data: {vulnerability.Plugin_publication_date.ToString()}";
+                            string message = $"Vulnerability plugin publication date is not recognized as a valid date. Data: {vulnerability.Plugin_publication_date}";
                             Log.log.Error(message);
                             // Error messages accumulate across runs, one per line, because
                             // ErrorMessage is appended to and never cleared here. Only
