@@ -40,9 +40,9 @@ namespace DrateZa
                     {
                         if (vuln.Plugin_id == "42411")
                         {
-                            // First takes the first copy with the same Host_ip. Hosts that share
-                            // an IP all write into that one copy, and a missing IP throws.
-                            Host hostCopy = CopyOfHosts.First(x => x.Host_ip == host.Host_ip);
+                            // The host's own copy, at the same index, so hosts that share an IP
+                            // each keep their own findings.
+                            Host hostCopy = CopyOfHosts[hosts.IndexOf(host)];
                             DrateZa.Plugins.StatusWindow.WriteLine("Found SMB vulnerability on host " + host.Host_name);
 
                             List<Tuple<string, string>> sharesAndPermissions = getSharesAndPermissions(vuln.Plugin_output);
@@ -55,9 +55,9 @@ namespace DrateZa
                                 if (i == 0)
                                 {
                                     // First time. Replace original vulnerability output and actual value with share and permissions
-                                    hostCopy.Vulnerabilities.Single(x => x.Plugin_id == "42411").Compliance_actual_value = sharesAndPermissions[i].Item1;
-                                    hostCopy.Vulnerabilities.Single(x => x.Plugin_id == "42411").Compliance_audit_file = sharesAndPermissions[i].Item2;
-                                    hostCopy.Vulnerabilities.Single(x => x.Plugin_id == "42411").Plugin_output = sharesAndPermissions[i].Item1 + " " + sharesAndPermissions[i].Item2;
+                                    hostCopy.Vulnerabilities[host.Vulnerabilities.IndexOf(vuln)].Compliance_actual_value = sharesAndPermissions[i].Item1;
+                                    hostCopy.Vulnerabilities[host.Vulnerabilities.IndexOf(vuln)].Compliance_audit_file = sharesAndPermissions[i].Item2;
+                                    hostCopy.Vulnerabilities[host.Vulnerabilities.IndexOf(vuln)].Plugin_output = sharesAndPermissions[i].Item1 + " " + sharesAndPermissions[i].Item2;
                                     DrateZa.Plugins.StatusWindow.WriteLine(host.Host_name + ": Changing plugin output to display share and permissions only");
                                 }
                                 else
@@ -66,6 +66,7 @@ namespace DrateZa
                                     var vulnNew = vuln.Copy();
                                     vulnNew.Compliance_actual_value = sharesAndPermissions[i].Item1;
                                     vulnNew.Compliance_audit_file = sharesAndPermissions[i].Item2;
+                                    vulnNew.Plugin_output = sharesAndPermissions[i].Item1 + " " + sharesAndPermissions[i].Item2;
                                     hostCopy.Vulnerabilities.Add(vulnNew);
                                     DrateZa.Plugins.StatusWindow.WriteLine(host.Host_name + ": Adding share as new vulnerbility");                                    
                                 }
@@ -144,16 +145,15 @@ namespace DrateZa
             }
             private string getShareName(string line)
             {
-                // The search starts at index 1, so a '-' at position 0 is not taken as the
-                // separator. For "ADMIN$ - (read)" pFrom is 7 and the share is "ADMIN$". With no
-                // '-' after index 0, IndexOf gives -1 and Substring throws.
-                int pFrom = line.IndexOf('-', 1);
-                return line.Substring(0, pFrom).Replace("-","").Replace(" ", "");
+                // The name stands between the leading "- " and the last " - (", so a name with
+                // hyphens or spaces keeps them: "- IT-Dept Files - (read)" gives "IT-Dept Files".
+                int pFrom = line.LastIndexOf(" - (");
+                return line.Substring(0, pFrom).Trim().TrimStart('-').Trim();
             }
             private string getSharePermission(string line)
             {
-                int pFrom = line.IndexOf('-', 1);                                
-                // From "ADMIN$ - (read,write)" the tail "- (read,write)" becomes "read,write". All
+                int pFrom = line.LastIndexOf(" - (");                                
+                // From "- ADMIN$ - (read,write)" the tail " - (read,write)" becomes "read,write". All
                 // hyphens, brackets and spaces are removed, including any inside the permission
                 // text.
                 return (line.Substring(pFrom)).Replace("-", "").Replace("(","").Replace(")","").Replace(" ", "");

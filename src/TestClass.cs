@@ -39,9 +39,9 @@ namespace DrateZa
                     {
                         if (vuln.Plugin_id == "42411")
                         {
-                            // Copies are matched by Host_ip. The first match takes all edits for
-                            // that IP, and First throws when none matches.
-                            Host hostCopy = CopyOfHosts.First(x => x.Host_ip == host.Host_ip);
+                            // Each host's copy stands at the same index, so hosts that share an
+                            // IP keep their own findings.
+                            Host hostCopy = CopyOfHosts[hosts.IndexOf(host)];
                             DrateZa.Plugins.StatusWindow.WriteLine("Found SMB vulnerability on host " + host.Host_name);
 
                             List<Tuple<string, string>> sharesAndPermissions = getSharesAndPermissions(vuln.Plugin_output);
@@ -53,9 +53,9 @@ namespace DrateZa
                                 if (i == 0)
                                 {
                                     // First time. Replace original vulnerability output and actual value with share and permissions
-                                    hostCopy.Vulnerabilities.Single(x => x.Plugin_id == "42411").Compliance_actual_value = sharesAndPermissions[i].Item1;
-                                    hostCopy.Vulnerabilities.Single(x => x.Plugin_id == "42411").Compliance_audit_file = sharesAndPermissions[i].Item2;
-                                    hostCopy.Vulnerabilities.Single(x => x.Plugin_id == "42411").Plugin_output = sharesAndPermissions[i].Item1 + " " + sharesAndPermissions[i].Item2;
+                                    hostCopy.Vulnerabilities[host.Vulnerabilities.IndexOf(vuln)].Compliance_actual_value = sharesAndPermissions[i].Item1;
+                                    hostCopy.Vulnerabilities[host.Vulnerabilities.IndexOf(vuln)].Compliance_audit_file = sharesAndPermissions[i].Item2;
+                                    hostCopy.Vulnerabilities[host.Vulnerabilities.IndexOf(vuln)].Plugin_output = sharesAndPermissions[i].Item1 + " " + sharesAndPermissions[i].Item2;
                                     DrateZa.Plugins.StatusWindow.WriteLine(host.Host_name + ": Changing plugin output to display share and permissions only");
                                 }
                                 else
@@ -64,6 +64,7 @@ namespace DrateZa
                                     var vulnNew = vuln.Copy();
                                     vulnNew.Compliance_actual_value = sharesAndPermissions[i].Item1;
                                     vulnNew.Compliance_audit_file = sharesAndPermissions[i].Item2;
+                                    vulnNew.Plugin_output = sharesAndPermissions[i].Item1 + " " + sharesAndPermissions[i].Item2;
                                     hostCopy.Vulnerabilities.Add(vulnNew);
                                     DrateZa.Plugins.StatusWindow.WriteLine(host.Host_name + ": Adding share as new vulnerbility");                                    
                                 }
@@ -141,14 +142,14 @@ namespace DrateZa
             }
             private string getShareName(string line)
             {
-                int pFrom = line.IndexOf('-', 1);
-                return line.Substring(0, pFrom).Replace("-","").Replace(" ", "");
+                int pFrom = line.LastIndexOf(" - (");
+                return line.Substring(0, pFrom).Trim().TrimStart('-').Trim();
             }
             private string getSharePermission(string line)
             {
-                int pFrom = line.IndexOf('-', 1);
+                int pFrom = line.LastIndexOf(" - (");
                 
-                // The tail from the first '-' loses all hyphens, brackets and spaces. For example
+                // The tail from the last " - (" loses all hyphens, brackets and spaces. For example
                 // "- (read,write)" becomes "read,write".
                 return (line.Substring(pFrom)).Replace("-", "").Replace("(","").Replace(")","").Replace(" ", "");
             }

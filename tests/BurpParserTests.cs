@@ -30,7 +30,7 @@ namespace JalvaTor.Tests
                 issue("127.0.0.1", "1049088", "SQL injection", "High",
                     "<issueBackground><![CDATA[<p>Use &lt;b&gt; &amp; more</p><p>Line<br/>two</p>]]></issueBackground>" +
                     "<remediationBackground><![CDATA[<b>Fix</b> it]]></remediationBackground><issueDetail>Detail</issueDetail><references>http://localhost/ref</references>" +
-                    "<requestresponse><request method=\"GET\" base64=\"true\">" + base64("GET /a?q=1%202 HTTP/1.1") + "</request>" +
+                    "<requestresponse><request method=\"GET\" base64=\"true\">" + base64("GET /a?q=1%202+3 HTTP/1.1") + "</request>" +
                     "<response base64=\"true\">" + base64("HTTP/1.1 200 OK\r\n\r\n<b>\u0001ok</b>") + "</response></requestresponse>") +
                 issue("127.0.0.2", "5245344", "Clickjacking", "Medium") +
                 issue("127.0.0.1", "5244416", "Cookie", "Information") +
@@ -51,7 +51,8 @@ namespace JalvaTor.Tests
             Assert.Equal("Use <b> & more" + Environment.NewLine + "Line" + Environment.NewLine + "two", sql.IssueBackground);
             Assert.Equal("Fix it", sql.RemediationBackground);
             Assert.Equal("Fix it", sql.Solution);
-            Assert.Equal("GET /a?q=1 2 HTTP/1.1", sql.Request);
+            // The request is kept as sent, escapes and plus signs included.
+            Assert.Equal("GET /a?q=1%202+3 HTTP/1.1", sql.Request);
             Assert.Equal("HTTP/1.1 200 OK\r\n\r\n<b>ok</b>", sql.Response);
         }
 

@@ -5,6 +5,8 @@ using System.Linq;
 using DrateZa;
 using DrateZa.Cons;
 using DrateZa.Parsers;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
 using Xunit;
 
 namespace JalvaTor.Tests
@@ -45,6 +47,22 @@ namespace JalvaTor.Tests
                 Console.SetOut(output);
                 handler.ConsoleExportToExcel(xlsx);
                 Console.SetOut(console);
+                // As spreadsheet programs write a row: each cell with its reference, empty cells left out.
+                using (SpreadsheetDocument document = SpreadsheetDocument.Open(xlsx, true))
+                {
+                    foreach (Row row in document.WorkbookPart.WorksheetParts.First().Worksheet.Descendants<Row>().Where(r => r.RowIndex.Value != 1))
+                    {
+                        Cell[] cells = row.Elements<Cell>().ToArray();
+                        for (int i = 0; i < cells.Length; i++)
+                        {
+                            cells[i].CellReference = (i < 26 ? string.Empty : ((char)('A' + i / 26 - 1)).ToString()) + (char)('A' + i % 26) + row.RowIndex;
+                            if (cells[i].InnerText == string.Empty)
+                            {
+                                cells[i].Remove();
+                            }
+                        }
+                    }
+                }
 
                 string message;
                 List<Host> back = new ExcelResultParser().ImportFile(xlsx, out message);

@@ -123,6 +123,8 @@ namespace JalvaTor.Tests
             writePlugin("Share CSV", "share-csv", "Hosts", shareCsvPluginCode());
             PluginsViewModel vm = newViewModel();
             List<Host> hosts = demoHosts();
+            // A share whose name holds a hyphen and a space.
+            hosts[0].Vulnerabilities.Single(v => v.Plugin_id == "42411").Plugin_output += "\n- IT-Dept Files - (readable)\n";
             vm.UseDemoData = false;
             vm.WorkspaceHosts = hosts;
             runInPluginFolder(vm);
@@ -130,7 +132,7 @@ namespace JalvaTor.Tests
             Assert.Equal("Plugin Share CSV ran.", vm.StatusMessage);
             Assert.NotSame(hosts, vm.WorkspaceHosts);
             Assert.Equal(3, vm.WorkspaceHosts.Count);
-            Assert.Equal(new[] { "ADMIN$", "C$", "PUBLIC" }, vm.WorkspaceHosts[0].Vulnerabilities.Where(v => v.Plugin_id == "42411").Select(v => v.Compliance_actual_value));
+            Assert.Equal(new[] { "ADMIN$", "C$", "PUBLIC", "IT-Dept Files" }, vm.WorkspaceHosts[0].Vulnerabilities.Where(v => v.Plugin_id == "42411").Select(v => v.Compliance_actual_value));
             // The plugin edits copies: the workspace's hosts before the run keep their one finding.
             Assert.Single(hosts[0].Vulnerabilities, v => v.Plugin_id == "42411");
             Assert.StartsWith("The following shares", hosts[0].Vulnerabilities.Single(v => v.Plugin_id == "42411").Plugin_output);
@@ -212,6 +214,9 @@ namespace JalvaTor.Tests
                 new[] { plugin.Name, plugin.Id, plugin.Description, plugin.Author, plugin.Version, plugin.Path });
             Assert.Equal(ReturnType.Hosts, plugin.ReturnType);
             Assert.EndsWith("class X { }", plugin.Code);
+            // A key after a comment mark, and a key that ends its line.
+            plugin = PluginParser.ReadPluginFromText("// Name: Share CSV\nAuthor:\n", string.Empty, out message);
+            Assert.Equal(new[] { "Share CSV", string.Empty }, new[] { plugin.Name, plugin.Author });
 
             Assert.Null(PluginParser.ReadPluginFromText(header("X", "x", "d", "a", "1", "Table"), string.Empty, out message));
             Assert.Contains("Table", message);

@@ -15,6 +15,11 @@ namespace DrateZa.Helpers
         public static Int64 ToInteger(IPAddress ipAddress)
         {
             byte[] bytes = ipAddress.GetAddressBytes();
+            // Only an IPv4 address has a number here; any other gives 0.
+            if (bytes.Length != 4)
+            {
+                return 0;
+            }
             return (uint)(bytes[0] << 24 | bytes[1] << 16 | bytes[2] << 8 | bytes[3]); ;
         }
 

@@ -157,9 +157,7 @@ namespace DrateZa.Parsers
                     {
                         if (issue.Element("requestresponse").Element("request") != null)
                         {
-                            // The request is URL-decoded after base64 decoding, but the response
-                            // is not. A '+' in the request body therefore turns into a space.
-                            xrequest = WebUtility.UrlDecode(convertFromBase64(issue.Element("requestresponse").Element("request").Value));
+                            xrequest = convertFromBase64(issue.Element("requestresponse").Element("request").Value);
                         }
                     }
 

@@ -186,8 +186,6 @@ namespace DrateZa.Parsers
 					else if (dc.ColumnName == Properties.Settings.Default.ExportToExcelColumnNameSeverity_number)
 					{
 						int vSeverityNumber = 0;
-						// On unparsable or empty text, vSeverity_number keeps the value from the
-						// previous row.
 						if (int.TryParse(columnValue, out vSeverityNumber))
 						{
 							vSeverity_number = vSeverityNumber;
@@ -196,6 +194,8 @@ namespace DrateZa.Parsers
 						{
 							Log.log.Error("Error parsing severityNumber. The text: " + columnValue + " can not be converted to an integer");
 						}
+						// As with the port, unparsable or empty text stores 0.
+						vSeverity_number = vSeverityNumber;
 					}
 					else if (dc.ColumnName == Properties.Settings.Default.ExportToExcelColumnNamePort)
 					{
@@ -565,12 +565,16 @@ namespace DrateZa.Parsers
 							// with an empty IP.
 							dtexcel.Rows.Add();
 							int cellIndex = 0;
-							// Cells are placed by their order in the row, not by their cell
-							// reference. If a cell is left out of the file, later values shift one
-							// column to the left. A row with more cells than there are headers
-							// throws, which fails the import.
+							// A cell with a reference such as "C7" goes to its own column, so a
+							// cell left out of the file leaves that column empty. A cell without
+							// one follows the previous cell. A cell past the last header throws,
+							// which fails the import.
 							foreach (DocumentFormat.OpenXml.Spreadsheet.Cell c in r.Descendants<DocumentFormat.OpenXml.Spreadsheet.Cell>())
 							{
+								if (c.CellReference != null)
+								{
+									cellIndex = c.CellReference.Value.TakeWhile(char.IsLetter).Aggregate(0, (index, letter) => index * 26 + char.ToUpperInvariant(letter) - 'A' + 1) - 1;
+								}
 								dtexcel.Rows[dtexcel.Rows.Count - 1][cellIndex] = GetValue(spreadSheetDocument, c);
 								cellIndex++;
 							}

@@ -276,8 +276,7 @@ namespace DrateZa.Parsers
         }
         /// <summary>
         /// Tags are "key=value" pairs separated by '|', and keys are matched case-insensitively.
-        /// Only the text between the first and second '=' is kept, so a value containing '=' is cut
-        /// short.
+        /// The value is all the text after the first '=', so a value may itself contain '='.
         /// </summary>
         private void parseTags(string tags, out string cvss_base_vector, out string summary, out string solution)
         {
@@ -289,17 +288,17 @@ namespace DrateZa.Parsers
             {
                 if (tag.ToLower().StartsWith("cvss_base_vector="))
                 {
-                    string[] splitTag = tag.Split('=');
+                    string[] splitTag = tag.Split('=', 2);
                     cvss_base_vector = splitTag[1];
                 }
                 else if (tag.ToLower().StartsWith("summary="))
                 {
-                    string[] splitTag = tag.Split('=');
+                    string[] splitTag = tag.Split('=', 2);
                     summary = splitTag[1];
                 }
                 else if (tag.ToLower().StartsWith("solution="))
                 {
-                    string[] splitTag = tag.Split('=');
+                    string[] splitTag = tag.Split('=', 2);
                     solution = splitTag[1];
                 }
             }

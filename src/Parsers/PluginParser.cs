@@ -63,20 +63,19 @@ namespace DrateZa.Parsers
                 oPluginFile.ReturnType = ReturnType.Void;
                 oPluginFile.Code = pluginText;
 
-                // Splits only on Environment.NewLine, so on Windows a file using bare '\n' line
-                // endings is treated as one line and only the first match per key is found.
-                string[] lines = pluginText.Split(new[] { Environment.NewLine },
+                // Splits on "\r\n" and on a bare '\n', so either line ending gives one entry per line.
+                string[] lines = pluginText.Split(new[] { "\r\n", "\n" },
                        StringSplitOptions.None);
 
                 string searchWord = "Name:";
 
                 // The first line containing the key anywhere wins, including a line where it
-                // appears mid-text or in code. The value skips the key plus one character, assumed
-                // to be a space: "ID: 42" gives "42".
+                // appears mid-text or in code. The value is the trimmed text after the key:
+                // "// ID: 42" gives "42", and a key that ends its line gives an empty value.
                 string result = lines.FirstOrDefault(line => line.Contains(searchWord));
                 if (result != null)
                 {
-                    oPluginFile.Name = result.Substring(searchWord.Length + 1).Trim();
+                    oPluginFile.Name = result.Substring(result.IndexOf(searchWord) + searchWord.Length).Trim();
                 }
 
                 // "ID:" is case-sensitive, so it also matches inside a longer word that ends in
@@ -85,25 +84,25 @@ namespace DrateZa.Parsers
                 result = lines.FirstOrDefault(line => line.Contains(searchWord));
                 if (result != null)
                 {
-                    oPluginFile.Id = result.Substring(searchWord.Length + 1).Trim();
+                    oPluginFile.Id = result.Substring(result.IndexOf(searchWord) + searchWord.Length).Trim();
                 }
                 searchWord = "Description:";
                 result = lines.FirstOrDefault(line => line.Contains(searchWord));
                 if (result != null)
                 {
-                    oPluginFile.Description = result.Substring(searchWord.Length + 1).Trim();
+                    oPluginFile.Description = result.Substring(result.IndexOf(searchWord) + searchWord.Length).Trim();
                 }
                 searchWord = "Author:";
                 result = lines.FirstOrDefault(line => line.Contains(searchWord));
                 if (result != null)
                 {
-                    oPluginFile.Author = result.Substring(searchWord.Length + 1).Trim();
+                    oPluginFile.Author = result.Substring(result.IndexOf(searchWord) + searchWord.Length).Trim();
                 }
                 searchWord = "Version:";
                 result = lines.FirstOrDefault(line => line.Contains(searchWord));
                 if (result != null)
                 {
-                    oPluginFile.Version = result.Substring(searchWord.Length + 1).Trim();
+                    oPluginFile.Version = result.Substring(result.IndexOf(searchWord) + searchWord.Length).Trim();
                 }
                 searchWord = "Return type:";
                 result = lines.FirstOrDefault(line => line.Contains(searchWord));
@@ -111,7 +110,7 @@ namespace DrateZa.Parsers
                 {
                     // A value not matching a ReturnType member, case-sensitively, throws. This
                     // makes the whole method return null.
-                    oPluginFile.ReturnType = (ReturnType)Enum.Parse(typeof(ReturnType), result.Substring(searchWord.Length + 1).Trim());
+                    oPluginFile.ReturnType = (ReturnType)Enum.Parse(typeof(ReturnType), result.Substring(result.IndexOf(searchWord) + searchWord.Length).Trim());
                 }
                 return oPluginFile;
             }

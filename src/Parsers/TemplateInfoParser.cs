@@ -1,3 +1,4 @@
+using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using DrateZa.Helpers;
@@ -42,14 +43,14 @@ namespace DrateZa.Parsers
                             // last matching control wins.
                             if (tag.Val.ToString().ToLower() == "templatedescription")
                             {
-                                // Only block-level content is read. A control with run-level or
-                                // cell-level content has no SdtContentBlock and throws here.
-                                SdtContentBlock sdtContentBlock = sdt.Elements<SdtContentBlock>().FirstOrDefault();
+                                // The control's content is read whether it holds blocks, runs or
+                                // cells, so a control placed inline or in a table cell counts too.
+                                OpenXmlElement sdtContentBlock = sdt.Elements().FirstOrDefault(e => e.LocalName == "sdtContent");
                                 templateFile.Description = sdtContentBlock.InnerText;
                             }
                             if (tag.Val.ToString().ToLower() == "templateimage")
                             {
-                                SdtContentBlock sdtContentBlock = sdt.Elements<SdtContentBlock>().FirstOrDefault();
+                                OpenXmlElement sdtContentBlock = sdt.Elements().FirstOrDefault(e => e.LocalName == "sdtContent");
                                 // Image file names are resolved against an "Images" folder beside
                                 // the template. For example, logo.png next to C:\T\a.docx becomes
                                 // C:\T\Images\logo.png.
@@ -58,22 +59,22 @@ namespace DrateZa.Parsers
                             }
                             if (tag.Val.ToString().ToLower() == "templateversion")
                             {
-                                SdtContentBlock sdtContentBlock = sdt.Elements<SdtContentBlock>().FirstOrDefault();
+                                OpenXmlElement sdtContentBlock = sdt.Elements().FirstOrDefault(e => e.LocalName == "sdtContent");
                                 templateFile.Version = sdtContentBlock.InnerText;
                             }
                             if (tag.Val.ToString().ToLower() == "templateversionnews")
                             {
-                                SdtContentBlock sdtContentBlock = sdt.Elements<SdtContentBlock>().FirstOrDefault();
+                                OpenXmlElement sdtContentBlock = sdt.Elements().FirstOrDefault(e => e.LocalName == "sdtContent");
                                 templateFile.VersionNews = sdtContentBlock.InnerText;
                             }
                             if (tag.Val.ToString().ToLower() == "templateauthor")
                             {
-                                SdtContentBlock sdtContentBlock = sdt.Elements<SdtContentBlock>().FirstOrDefault();
+                                OpenXmlElement sdtContentBlock = sdt.Elements().FirstOrDefault(e => e.LocalName == "sdtContent");
                                 templateFile.Author = sdtContentBlock.InnerText;
                             }
                             if (tag.Val.ToString().ToLower() == "templateisfeatured")
                             {
-                                SdtContentBlock sdtContentBlock = sdt.Elements<SdtContentBlock>().FirstOrDefault();
+                                OpenXmlElement sdtContentBlock = sdt.Elements().FirstOrDefault(e => e.LocalName == "sdtContent");
                                 // The text must be "True" or "False", case-insensitive, with
                                 // surrounding whitespace allowed. Anything else throws and yields
                                 // the error result.
@@ -81,7 +82,7 @@ namespace DrateZa.Parsers
                             }
                             if (tag.Val.ToString().ToLower() == "templateaddnewlineaftertablerowscontenttype")
                             {
-                                SdtContentBlock sdtContentBlock = sdt.Elements<SdtContentBlock>().FirstOrDefault();
+                                OpenXmlElement sdtContentBlock = sdt.Elements().FirstOrDefault(e => e.LocalName == "sdtContent");
                                 templateFile.AddNewLineAfterTableRowsContentType = bool.Parse(sdtContentBlock.InnerText);
                             }
                         }
