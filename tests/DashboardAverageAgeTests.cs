@@ -60,6 +60,10 @@ namespace JalvaTor.Tests
             Assert.Contains("Vulnerability plugin publication date is not recognized as a valid date. Data: soon", viewModel.ErrorMessage);
             // A finding without a publication date element takes the same branch.
             Assert.Contains("Vulnerability plugin publication date is not recognized as a valid date. Data: " + Environment.NewLine, viewModel.ErrorMessage);
+
+            // With no findings the averages are 0, not NaN.
+            viewModel.Hosts = new ObservableCollection<Host>();
+            Assert.Equal(new[] { 0.0, 0.0 }, new[] { viewModel.AverageAgeCritical, viewModel.AverageAgeAllSeverities });
         }
 
         [Fact]

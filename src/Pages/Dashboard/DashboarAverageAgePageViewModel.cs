@@ -393,8 +393,7 @@ namespace DrateZa.Pages.Dashboard
             {
                 // The scan end must match "yyyy-MM-dd HH:mm:ss" exactly in the invariant culture.
                 // When it does not, none of this host's vulnerabilities get an age assigned or
-                // enter the Vulnerabilities list, but later loops still read them with whatever
-                // age they already carried.
+                // enter the Vulnerabilities list, which the statistics methods read.
                 if (DateTime.TryParseExact(host.Host_scan_ended_iso, "yyyy-MM-dd HH:mm:ss",
                     CultureInfo.InvariantCulture, DateTimeStyles.None, out var endedDate))
                 {
@@ -462,36 +461,33 @@ namespace DrateZa.Pages.Dashboard
             NumberOfVulnerabilitiesOlderThan1Year = 0;
 
             //Loop through all vulnerabilities
-            foreach (Host host in Hosts)
+            foreach (Vulnerability vulnerability in Vulnerabilities)
             {
-                foreach (Vulnerability vulnerability in host.Vulnerabilities)
+                // Zero and negative ages, including the 0 given to unparseable dates, are
+                // counted here.
+                if (vulnerability.Plugin_publication_date_days_old <= 30)
                 {
-                    // Zero and negative ages, including the 0 given to unparseable dates, are
-                    // counted here.
-                    if (vulnerability.Plugin_publication_date_days_old <= 30)
-                    {
-                        NumberOfVulnerabilitiesNewerThan30Days += 1;
-                    }
-                    else if (vulnerability.Plugin_publication_date_days_old > 30 && vulnerability.Plugin_publication_date_days_old <= 60)
-                    {
-                        NumberOfVulnerabilitiesBetween30And60Days += 1;
-                    }
-                    else if (vulnerability.Plugin_publication_date_days_old > 60 && vulnerability.Plugin_publication_date_days_old <= 90)
-                    {
-                        NumberOfVulnerabilitiesBetween60And90Days += 1;
-                    }
-                    else if (vulnerability.Plugin_publication_date_days_old > 90 && vulnerability.Plugin_publication_date_days_old <= 180)
-                    {
-                        NumberOfVulnerabilitiesBetween90And180Days += 1;
-                    }
-                    else if (vulnerability.Plugin_publication_date_days_old > 180 && vulnerability.Plugin_publication_date_days_old <= 365)
-                    {
-                        NumberOfVulnerabilitiesBetween180And1Year += 1;
-                    }
-                    else if (vulnerability.Plugin_publication_date_days_old > 365)
-                    {
-                        NumberOfVulnerabilitiesOlderThan1Year += 1;
-                    }
+                    NumberOfVulnerabilitiesNewerThan30Days += 1;
+                }
+                else if (vulnerability.Plugin_publication_date_days_old > 30 && vulnerability.Plugin_publication_date_days_old <= 60)
+                {
+                    NumberOfVulnerabilitiesBetween30And60Days += 1;
+                }
+                else if (vulnerability.Plugin_publication_date_days_old > 60 && vulnerability.Plugin_publication_date_days_old <= 90)
+                {
+                    NumberOfVulnerabilitiesBetween60And90Days += 1;
+                }
+                else if (vulnerability.Plugin_publication_date_days_old > 90 && vulnerability.Plugin_publication_date_days_old <= 180)
+                {
+                    NumberOfVulnerabilitiesBetween90And180Days += 1;
+                }
+                else if (vulnerability.Plugin_publication_date_days_old > 180 && vulnerability.Plugin_publication_date_days_old <= 365)
+                {
+                    NumberOfVulnerabilitiesBetween180And1Year += 1;
+                }
+                else if (vulnerability.Plugin_publication_date_days_old > 365)
+                {
+                    NumberOfVulnerabilitiesOlderThan1Year += 1;
                 }
             }
         }
@@ -566,126 +562,123 @@ namespace DrateZa.Pages.Dashboard
             string oldestAgeAllSeverities = "N/A";
 
             //Loop through all vulnerabilities
-            foreach (Host host in Hosts)
+            foreach (Vulnerability vulnerability in Vulnerabilities)
             {
-                foreach (Vulnerability vulnerability in host.Vulnerabilities)
+                // Newest and oldest ages are kept as strings so "N/A" can stand for a severity
+                // with no findings. Each comparison parses the stored string back to an int.
+                string newNewestAge = string.Empty;
+                string newOldestAge = string.Empty;
+                if (vulnerability.Severity_number == 0)
                 {
-                    // Newest and oldest ages are kept as strings so "N/A" can stand for a severity
-                    // with no findings. Each comparison parses the stored string back to an int.
-                    string newNewestAge = string.Empty;
-                    string newOldestAge = string.Empty;
-                    if (vulnerability.Severity_number == 0)
-                    {
-                        numberOfVulnerabilitiesCriticalSeverity += 1;
-                        sumOfDaysOldCriticalSeverity += vulnerability.Plugin_publication_date_days_old;
+                    numberOfVulnerabilitiesCriticalSeverity += 1;
+                    sumOfDaysOldCriticalSeverity += vulnerability.Plugin_publication_date_days_old;
 
-
-                        //Get newst age
-                        if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeCriticalSeverity, out newNewestAge))
-                        {
-                            newestAgeCriticalSeverity = newNewestAge;
-                        }
-
-                        //Get oldest age
-                        if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeCriticalSeverity, out newOldestAge))
-                        {
-                            oldestAgeCriticalSeverity = newOldestAge;
-                        }
-
-                    }
-                    else if (vulnerability.Severity_number == 1)
-                    {
-                        numberOfVulnerabilitiesHighSeverity += 1;
-                        sumOfDaysOldHighSeverity += vulnerability.Plugin_publication_date_days_old;
-
-                        //Get newst age
-                        if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeHighSeverity, out newNewestAge))
-                        {
-                            newestAgeHighSeverity = newNewestAge;
-                        }
-
-                        //Get oldest age
-                        if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeHighSeverity, out newOldestAge))
-                        {
-                            oldestAgeHighSeverity = newOldestAge;
-                        }
-                    }
-                    else if (vulnerability.Severity_number == 2)
-                    {
-                        numberOfVulnerabilitiesMediumSeverity += 1;
-                        sumOfDaysOldMediumSeverity += vulnerability.Plugin_publication_date_days_old;
-
-                        //Get newst age
-                        if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeMediumSeverity, out newNewestAge))
-                        {
-                            newestAgeMediumSeverity = newNewestAge;
-                        }
-
-                        //Get oldest age
-                        if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeMediumSeverity, out newOldestAge))
-                        {
-                            oldestAgeMediumSeverity = newOldestAge;
-                        }
-                    }
-                    else if (vulnerability.Severity_number == 3)
-                    {
-                        numberOfVulnerabilitiesLowSeverity += 1;
-                        sumOfDaysOldLowSeverity += vulnerability.Plugin_publication_date_days_old;
-
-                        //Get newst age
-                        if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeLowSeverity, out newNewestAge))
-                        {
-                            newestAgeLowSeverity = newNewestAge;
-                        }
-
-                        //Get oldest age
-                        if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeLowSeverity, out newOldestAge))
-                        {
-                            oldestAgeLowSeverity = newOldestAge;
-                        }
-                    }
-                    else if (vulnerability.Severity_number == 4)
-                    {
-                        numberOfVulnerabilitiesInformationalSeverity += 1;
-                        sumOfDaysOldInformationalSeverity += vulnerability.Plugin_publication_date_days_old;
-
-                        //Get newst age
-                        if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeInformationalSeverity, out newNewestAge))
-                        {
-                            newestAgeInformationalSeverity = newNewestAge;
-                        }
-
-                        //Get oldest age
-                        if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeInformationalSeverity, out newOldestAge))
-                        {
-                            oldestAgeInformationalSeverity = newOldestAge;
-                        }
-                    }
-
-                    numberOfVulnerabilitiesAllSeverities += 1;
-                    sumOfDaysOldAllSeverities += vulnerability.Plugin_publication_date_days_old;
 
                     //Get newst age
-                    if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeAllSeverities, out newNewestAge))
+                    if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeCriticalSeverity, out newNewestAge))
                     {
-                        newestAgeAllSeverities = newNewestAge;
+                        newestAgeCriticalSeverity = newNewestAge;
                     }
 
                     //Get oldest age
-                    if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeAllSeverities, out newOldestAge))
+                    if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeCriticalSeverity, out newOldestAge))
                     {
-                        oldestAgeAllSeverities = newOldestAge;
+                        oldestAgeCriticalSeverity = newOldestAge;
                     }
+
+                }
+                else if (vulnerability.Severity_number == 1)
+                {
+                    numberOfVulnerabilitiesHighSeverity += 1;
+                    sumOfDaysOldHighSeverity += vulnerability.Plugin_publication_date_days_old;
+
+                    //Get newst age
+                    if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeHighSeverity, out newNewestAge))
+                    {
+                        newestAgeHighSeverity = newNewestAge;
+                    }
+
+                    //Get oldest age
+                    if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeHighSeverity, out newOldestAge))
+                    {
+                        oldestAgeHighSeverity = newOldestAge;
+                    }
+                }
+                else if (vulnerability.Severity_number == 2)
+                {
+                    numberOfVulnerabilitiesMediumSeverity += 1;
+                    sumOfDaysOldMediumSeverity += vulnerability.Plugin_publication_date_days_old;
+
+                    //Get newst age
+                    if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeMediumSeverity, out newNewestAge))
+                    {
+                        newestAgeMediumSeverity = newNewestAge;
+                    }
+
+                    //Get oldest age
+                    if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeMediumSeverity, out newOldestAge))
+                    {
+                        oldestAgeMediumSeverity = newOldestAge;
+                    }
+                }
+                else if (vulnerability.Severity_number == 3)
+                {
+                    numberOfVulnerabilitiesLowSeverity += 1;
+                    sumOfDaysOldLowSeverity += vulnerability.Plugin_publication_date_days_old;
+
+                    //Get newst age
+                    if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeLowSeverity, out newNewestAge))
+                    {
+                        newestAgeLowSeverity = newNewestAge;
+                    }
+
+                    //Get oldest age
+                    if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeLowSeverity, out newOldestAge))
+                    {
+                        oldestAgeLowSeverity = newOldestAge;
+                    }
+                }
+                else if (vulnerability.Severity_number == 4)
+                {
+                    numberOfVulnerabilitiesInformationalSeverity += 1;
+                    sumOfDaysOldInformationalSeverity += vulnerability.Plugin_publication_date_days_old;
+
+                    //Get newst age
+                    if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeInformationalSeverity, out newNewestAge))
+                    {
+                        newestAgeInformationalSeverity = newNewestAge;
+                    }
+
+                    //Get oldest age
+                    if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeInformationalSeverity, out newOldestAge))
+                    {
+                        oldestAgeInformationalSeverity = newOldestAge;
+                    }
+                }
+
+                numberOfVulnerabilitiesAllSeverities += 1;
+                sumOfDaysOldAllSeverities += vulnerability.Plugin_publication_date_days_old;
+
+                //Get newst age
+                if (getNewestAge(vulnerability.Plugin_publication_date_days_old, newestAgeAllSeverities, out newNewestAge))
+                {
+                    newestAgeAllSeverities = newNewestAge;
+                }
+
+                //Get oldest age
+                if (getOldestAge(vulnerability.Plugin_publication_date_days_old, oldestAgeAllSeverities, out newOldestAge))
+                {
+                    oldestAgeAllSeverities = newOldestAge;
                 }
             }
 
-            //Set averages
-            AverageAgeCritical = Math.Round(sumOfDaysOldCriticalSeverity / numberOfVulnerabilitiesCriticalSeverity, 1);
-            AverageAgeHigh = Math.Round(sumOfDaysOldHighSeverity / numberOfVulnerabilitiesHighSeverity, 1);
-            AverageAgeMedium = Math.Round(sumOfDaysOldMediumSeverity / numberOfVulnerabilitiesMediumSeverity, 1);
-            AverageAgeLow = Math.Round(sumOfDaysOldLowSeverity / numberOfVulnerabilitiesLowSeverity, 1);
-            AverageAgeInformational = Math.Round(sumOfDaysOldInformationalSeverity / numberOfVulnerabilitiesInformationalSeverity, 1);
-            AverageAgeAllSeverities = Math.Round((double)sumOfDaysOldAllSeverities / numberOfVulnerabilitiesAllSeverities, 1);
+            //Set averages. A severity with no findings averages 0, not 0 / 0.
+            AverageAgeCritical = Math.Round(sumOfDaysOldCriticalSeverity / Math.Max(numberOfVulnerabilitiesCriticalSeverity, 1), 1);
+            AverageAgeHigh = Math.Round(sumOfDaysOldHighSeverity / Math.Max(numberOfVulnerabilitiesHighSeverity, 1), 1);
+            AverageAgeMedium = Math.Round(sumOfDaysOldMediumSeverity / Math.Max(numberOfVulnerabilitiesMediumSeverity, 1), 1);
+            AverageAgeLow = Math.Round(sumOfDaysOldLowSeverity / Math.Max(numberOfVulnerabilitiesLowSeverity, 1), 1);
+            AverageAgeInformational = Math.Round(sumOfDaysOldInformationalSeverity / Math.Max(numberOfVulnerabilitiesInformationalSeverity, 1), 1);
+            AverageAgeAllSeverities = Math.Round((double)sumOfDaysOldAllSeverities / Math.Max(numberOfVulnerabilitiesAllSeverities, 1), 1);
 
             //Set newest
             NewestAgeInformational = newestAgeInformationalSeverity;
