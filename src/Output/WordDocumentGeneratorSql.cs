@@ -95,7 +95,8 @@ namespace DrateZa.Output
             // replace line breaks \n by Text + Break children
             using (WordprocessingDocument proc_doc = WordprocessingDocument.Open(filePath, true))
             {
-                foreach (Text text in proc_doc.MainDocumentPart.Document.Body.Descendants<Text>())
+                // A list, as each matching element is removed from the body while the loop runs.
+                foreach (Text text in proc_doc.MainDocumentPart.Document.Body.Descendants<Text>().ToList())
                 {
                     if (text.Text.Contains(breaker_string))
                     {
@@ -160,17 +161,17 @@ namespace DrateZa.Output
                         // the font colour is not automatic.
                         if (tableCell.InnerText.ToLower() == DrateZa.Properties.Settings.Default.SeverityColorInformationName.ToLower())
                         {
-                            tableCell.TableCellProperties.Shading = new Shading() { Fill = colorToHexConverter(severityCellColorForInformational) };
+                            tableCell.TableCellProperties.Shading = new Shading() { Fill = colorToHexConverter(severityCellColorForInformational).Replace("#", String.Empty) };
                             if (false == Settings.Default.SeverityFontColorAutomatic)
                             {
-                                // w:color takes six hex digits, so the leading '#' from the
-                                // converter is stripped here.
+                                // w:color, like w:shd's fill, takes six hex digits, so the
+                                // leading '#' from the converter is stripped.
                                 tableCell.Descendants<RunProperties>().First().Color = new Color() { Val = colorToHexConverter(severityFontColorForInformational).Replace("#", String.Empty) };
                             }
                         }
                         else if (tableCell.InnerText.ToLower() == DrateZa.Properties.Settings.Default.SeverityColorLowName.ToLower())
                         {
-                            tableCell.TableCellProperties.Shading = new Shading() { Fill = colorToHexConverter(severityCellColorForLow) };
+                            tableCell.TableCellProperties.Shading = new Shading() { Fill = colorToHexConverter(severityCellColorForLow).Replace("#", String.Empty) };
                             if (false == Settings.Default.SeverityFontColorAutomatic)
                             {
                                 tableCell.Descendants<RunProperties>().First().Color = new Color() { Val = colorToHexConverter(severityFontColorForLow).Replace("#", String.Empty) };
@@ -178,7 +179,7 @@ namespace DrateZa.Output
                         }
                         else if (tableCell.InnerText.ToLower() == DrateZa.Properties.Settings.Default.SeverityColorMediumName.ToLower())
                         {
-                            tableCell.TableCellProperties.Shading = new Shading() { Fill = colorToHexConverter(severityCellColorForMedium) };
+                            tableCell.TableCellProperties.Shading = new Shading() { Fill = colorToHexConverter(severityCellColorForMedium).Replace("#", String.Empty) };
                             if (false == Settings.Default.SeverityFontColorAutomatic)
                             {
                                 tableCell.Descendants<RunProperties>().First().Color = new Color() { Val = colorToHexConverter(severityFontColorForMedium).Replace("#", String.Empty) };
@@ -186,7 +187,7 @@ namespace DrateZa.Output
                         }
                         else if (tableCell.InnerText.ToLower() == DrateZa.Properties.Settings.Default.SeverityColorHighName.ToLower())
                         {
-                            tableCell.TableCellProperties.Shading = new Shading() { Fill = colorToHexConverter(severityCellColorForHigh) };
+                            tableCell.TableCellProperties.Shading = new Shading() { Fill = colorToHexConverter(severityCellColorForHigh).Replace("#", String.Empty) };
                             if (false == Settings.Default.SeverityFontColorAutomatic)
                             {
                                 tableCell.Descendants<RunProperties>().First().Color = new Color() { Val = colorToHexConverter(severityFontColorForHigh).Replace("#", String.Empty) };
@@ -194,7 +195,7 @@ namespace DrateZa.Output
                         }
                         else if (tableCell.InnerText.ToLower() == DrateZa.Properties.Settings.Default.SeverityColorCriticalName.ToLower())
                         {
-                            tableCell.TableCellProperties.Shading = new Shading() { Fill = colorToHexConverter(severityCellColorForCritical) };
+                            tableCell.TableCellProperties.Shading = new Shading() { Fill = colorToHexConverter(severityCellColorForCritical).Replace("#", String.Empty) };
                             if (false == Settings.Default.SeverityFontColorAutomatic)
                             {
                                 tableCell.Descendants<RunProperties>().First().Color = new Color() { Val = colorToHexConverter(severityFontColorForCritical).Replace("#", String.Empty) };
@@ -764,6 +765,7 @@ namespace DrateZa.Output
                             {
                                 Log.log.Error(e.Message);
                                 Log.log.Error(e.ToString());
+                                return e.Message;
                             }
                         }
                         //*************************
