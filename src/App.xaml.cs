@@ -178,8 +178,8 @@ namespace DrateZa
                     targetWord = worddArguments.Substring(0,worddArguments.IndexOf('#'));
                     templateWord = worddArguments.Substring(worddArguments.IndexOf('#') + 1);
                 }
-                // This matches any argument containing "NW", including paths, not just "/NW".
-                if (argument.Contains("NW"))
+                // The whole argument is "/NW", so a path holding the letters NW does not count.
+                if (argument == "/NW")
                 {
                     noWait = true;
                 }

@@ -300,8 +300,10 @@ namespace DrateZa.Windows
             stopWatch.Start();
             // TargetFilePath is read again inside, so the argument and the property are the same
             // value here.
-            createReportFromXmlTemplate(TargetFilePath);
+            ReportCreatedSuccessfully = createReportFromXmlTemplate(TargetFilePath);
             stopWatch.Stop();
+            // Ends as a background run does: the time taken, then the status for the result.
+            backgroundWorker_RunWorkerCompleted(this, null);
         }
 
         //create a temporary folder

@@ -30,9 +30,9 @@ namespace DrateZa.Windows
             openFileDialog.FileName = string.Empty;
 
             //if the template has a custom path, display it initially
-            if (Properties.Settings.Default.SqlTemplateCustomPath == true)
+            if (Properties.Settings.Default.XmlTemplateFileCustomPath == true)
             {
-                openFileDialog.InitialDirectory = Properties.Settings.Default.SqlTemplatePath;
+                openFileDialog.InitialDirectory = System.IO.Path.GetDirectoryName(Properties.Settings.Default.XmlTemplateFilePath);
             }
 
             if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)

@@ -475,7 +475,7 @@ createWordReportNotActivePreHookSelectedPluginMoveUpCommandCanExecute);
                 {
 
                     // File.Delete does not throw when the file is already gone. Other IO errors go
-                    // to the catch, which only logs them, so nothing appears in StatusMessage.
+                    // to the catch, which logs them and shows them in StatusMessage.
                     File.Delete(SelectedPlugin.Path);
                     // Reloads so the deleted plugin leaves the plugin list and the hook lists. The
                     // selection falls back to the placeholder or the first plugin.
@@ -487,6 +487,7 @@ createWordReportNotActivePreHookSelectedPluginMoveUpCommandCanExecute);
             catch (Exception e)
             {
                 Log.log.Error(e.ToString());
+                StatusMessage = StatusMessage + Environment.NewLine + e.ToString();
             }
         }
 
@@ -549,6 +550,7 @@ createWordReportNotActivePreHookSelectedPluginMoveUpCommandCanExecute);
                 catch (Exception e)
                 {
                     Log.log.Error(e.ToString());
+                    StatusMessage = StatusMessage + Environment.NewLine + e.ToString();
                 }
             }
             else
