@@ -58,7 +58,7 @@ namespace DrateZa.Parsers
 
                 // ToList takes a snapshot so the loop does not depend on lazy enumeration of the
                 // tree.
-                foreach (var issue in xdoc.Descendants("issue").Select(issue => issue).ToList())
+                foreach (var issue in xdoc.Descendants("issue").ToList())
                 {
                     //Find the main properties within the issue
                     string xserialNumber = string.Empty;

@@ -480,7 +480,7 @@ namespace DrateZa.Parsers
 					}
 
 				//Firstly check is host is existing in the collection
-				bool existsInDB = true;
+				bool hostExists = true;
 				// Hosts are grouped by exact IP text. Rows with an empty IP all land on one host
 				// with an empty IP. The lookup is linear, so cost grows with the product of rows
 				// and hosts.
@@ -492,7 +492,7 @@ namespace DrateZa.Parsers
 					// that IP add vulnerabilities, but their host columns are not applied to the
 					// host.
 					host = createHost();
-					existsInDB = false;
+					hostExists = false;
 				}
 
 				// This must run after the column loop, because it copies the fields that loop just
@@ -504,7 +504,7 @@ namespace DrateZa.Parsers
 
 				// A new host is added once, after its first vulnerability is attached. The
 				// returned list is therefore ordered by each IP's first appearance in the sheet.
-				if (existsInDB == false)
+				if (hostExists == false)
 				{
 					vulnHosts.Add(host);
 				}

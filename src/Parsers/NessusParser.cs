@@ -77,9 +77,7 @@ namespace DrateZa.Parsers
                     reportName = report.Attribute("name")?.Value;
                 }
 
-                List<XElement> hostResults = nessusXml.Descendants("ReportHost")
-                        .Select(host => host)
-                        .ToList();
+                List<XElement> hostResults = nessusXml.Descendants("ReportHost").ToList();
 
                 parseXmlHostElements(hostResults, out hosts, reportName, includeFilterInformational, includeFilterLow,
                             includeFilterMedium, includeFilterHigh, includeFilterCritical);
@@ -327,14 +325,13 @@ namespace DrateZa.Parsers
                                     }
                                     foreach (XElement element in reportItem.Elements("cve"))
                                     {
-                                        string x = vuln.Cve_numbers;
-                                        if (x == string.Empty)
+                                        if (vuln.Cve_numbers == string.Empty)
                                         {
                                             vuln.Cve_numbers = element.Value;
                                         }
                                         else
                                         {
-                                            vuln.Cve_numbers = x + Environment.NewLine + element.Value;
+                                            vuln.Cve_numbers = vuln.Cve_numbers + Environment.NewLine + element.Value;
                                         }
                                     }
                                 }
@@ -349,14 +346,13 @@ namespace DrateZa.Parsers
                                     }
                                     foreach (XElement element in reportItem.Elements("osvdb"))
                                     {
-                                        string x = vuln.Osvdb_numbers;
-                                        if (x == string.Empty)
+                                        if (vuln.Osvdb_numbers == string.Empty)
                                         {
                                             vuln.Osvdb_numbers = element.Value;
                                         }
                                         else
                                         {
-                                            vuln.Osvdb_numbers = x + Environment.NewLine + element.Value;
+                                            vuln.Osvdb_numbers = vuln.Osvdb_numbers + Environment.NewLine + element.Value;
                                         }
                                     }
                                 }
@@ -371,14 +367,13 @@ namespace DrateZa.Parsers
                                     }
                                     foreach (XElement element in reportItem.Elements("bid"))
                                     {
-                                        string x = vuln.Bid_numbers;
-                                        if (x == string.Empty)
+                                        if (vuln.Bid_numbers == string.Empty)
                                         {
                                             vuln.Bid_numbers = element.Value;
                                         }
                                         else
                                         {
-                                            vuln.Bid_numbers = x + Environment.NewLine + element.Value;
+                                            vuln.Bid_numbers = vuln.Bid_numbers + Environment.NewLine + element.Value;
                                         }
                                     }
                                 }
@@ -468,63 +463,61 @@ namespace DrateZa.Parsers
                     reportName = report.Attribute("name").Value;
                 }
 
-                List<XElement> hostResults = nessusXml.Descendants("ReportHost")
-                        .Select(host => host)
-                        .ToList();
+                List<XElement> hostResults = nessusXml.Descendants("ReportHost").ToList();
 
                 foreach (XElement host in hostResults)
                 {
-                    Host test = new Host();
+                    Host hostTemp = new Host();
                     var tags = host.Element("HostProperties").Elements("tag");
 
-                    test.Report_name = reportName;
-                    test.Host_name = host.Attribute("name").Value;
+                    hostTemp.Report_name = reportName;
+                    hostTemp.Host_name = host.Attribute("name").Value;
                     foreach (var tag in tags)
                     {
                         // A tag without a name attribute throws here and ends the parse.
                         if (tag.Attribute("name").Value.ToLower() == "hostname")
                         {
-                            test.Host_name = tag.Value;
+                            hostTemp.Host_name = tag.Value;
                         }
 
                         if (tag.Attribute("name").Value.ToLower() == "host_end")
                         {
-                            test.Host_scan_ended = tag.Value;
+                            hostTemp.Host_scan_ended = tag.Value;
                         }
 
                         if (tag.Attribute("name").Value.ToLower() == "host_start")
                         {
-                            test.Host_scan_started = tag.Value;
+                            hostTemp.Host_scan_started = tag.Value;
                         }
 
                         if (tag.Attribute("name").Value.ToLower() == "system-type")
                         {
-                            test.System_type = tag.Value;
+                            hostTemp.System_type = tag.Value;
                         }
 
                         if (tag.Attribute("name").Value.ToLower() == "operating-system")
                         {
-                            test.Operating_system = tag.Value;
+                            hostTemp.Operating_system = tag.Value;
                         }
 
                         if (tag.Attribute("name").Value.ToLower() == "netbios-name")
                         {
-                            test.Netbios = tag.Value;
+                            hostTemp.Netbios = tag.Value;
                         }
 
                         if (tag.Attribute("name").Value.ToLower() == "host-ip")
                         {
-                            test.Host_ip = tag.Value;
+                            hostTemp.Host_ip = tag.Value;
                         }
 
                         if (tag.Attribute("name").Value.ToLower() == "mac-address")
                         {
-                            test.Mac_address = tag.Value;
+                            hostTemp.Mac_address = tag.Value;
                         }
 
                         if (tag.Attribute("name").Value.ToLower() == "host-fqdn")
                         {
-                            test.Fqdn = tag.Value;
+                            hostTemp.Fqdn = tag.Value;
                         }
 
                     }
@@ -738,14 +731,13 @@ namespace DrateZa.Parsers
                                 }
                                 foreach (XElement element in reportItem.Elements("cve"))
                                 {
-                                    string x = vuln.Cve_numbers;
-                                    if (x == string.Empty)
+                                    if (vuln.Cve_numbers == string.Empty)
                                     {
                                         vuln.Cve_numbers = element.Value;
                                     }
                                     else
                                     {
-                                        vuln.Cve_numbers = x + Environment.NewLine + element.Value;
+                                        vuln.Cve_numbers = vuln.Cve_numbers + Environment.NewLine + element.Value;
                                     }
                                 }
                             }
@@ -758,14 +750,13 @@ namespace DrateZa.Parsers
                                 }
                                 foreach (XElement element in reportItem.Elements("osvdb"))
                                 {
-                                    string x = vuln.Osvdb_numbers;
-                                    if (x == string.Empty)
+                                    if (vuln.Osvdb_numbers == string.Empty)
                                     {
                                         vuln.Osvdb_numbers = element.Value;
                                     }
                                     else
                                     {
-                                        vuln.Osvdb_numbers = x + Environment.NewLine + element.Value;
+                                        vuln.Osvdb_numbers = vuln.Osvdb_numbers + Environment.NewLine + element.Value;
                                     }
                                 }
                             }
@@ -778,14 +769,13 @@ namespace DrateZa.Parsers
                                 }
                                 foreach (XElement element in reportItem.Elements("bid"))
                                 {
-                                    string x = vuln.Bid_numbers;
-                                    if (x == string.Empty)
+                                    if (vuln.Bid_numbers == string.Empty)
                                     {
                                         vuln.Bid_numbers = element.Value;
                                     }
                                     else
                                     {
-                                        vuln.Bid_numbers = x + Environment.NewLine + element.Value;
+                                        vuln.Bid_numbers = vuln.Bid_numbers + Environment.NewLine + element.Value;
                                     }
                                 }
                             }
@@ -882,11 +872,11 @@ namespace DrateZa.Parsers
                                 vuln.Synopsis = vuln.Plugin_name;
                             }
 
-                            vuln.Host_name = test.Host_name;
-                            test.AddVulnerability(vuln);
+                            vuln.Host_name = hostTemp.Host_name;
+                            hostTemp.AddVulnerability(vuln);
                         }
 
-                    hosts.Add(test);
+                    hosts.Add(hostTemp);
                 }
 
                 return hosts;

@@ -25,19 +25,13 @@ namespace DrateZa.Parsers
         {
             List<Host> oHostsResult = new List<Host>();
             errorMessage = string.Empty;
-            // Placeholder holding the result being parsed. Its value is assigned in the loop but
-            // is not read in the catch block.
-            XElement currentIssue = new XElement("test");
             try
             {
                 XDocument oOpenVasXMLDoc = XDocument.Load(this._xmlFileName);
-                List<XElement> issues = (from issue in oOpenVasXMLDoc.Descendants("result")
-                                        select issue).ToList();
+                List<XElement> issues = oOpenVasXMLDoc.Descendants("result").ToList();
                 foreach (XElement issue in issues)
                 {
-                    currentIssue = issue;
-                    string id = (issue)
-                                .Attribute("id").Value;
+                    string id = issue.Attribute("id").Value;
                     Vulnerability tempVulnerability = new Vulnerability();
 
                     tempVulnerability.Source_tool = "OpenVAS";
@@ -99,8 +93,7 @@ namespace DrateZa.Parsers
                         // Each nvt descendant overwrites family, scores, severity and tag fields,
                         // so with several nvt elements the last one wins. CVE and BID lists
                         // accumulate across all of them.
-                        foreach (XElement nvt in (from nvt in issue.Descendants("nvt")
-                                                  select nvt).ToList())
+                        foreach (XElement nvt in issue.Descendants("nvt").ToList())
                         {
                             tempVulnerability.Plugin_family = nvt.Element("family").Value;
                             if (tempVulnerability.Cve_numbers == null)
@@ -147,14 +140,14 @@ namespace DrateZa.Parsers
                                 // initialised the way Cve_numbers and Bid_numbers are. If it
                                 // starts as null, the first xref is appended after null instead of
                                 // being assigned.
-                                string currentCves = tempVulnerability.See_also;
-                                if (currentCves == string.Empty)
+                                string currentSeeAlso = tempVulnerability.See_also;
+                                if (currentSeeAlso == string.Empty)
                                 {
                                     tempVulnerability.See_also = xref.Trim();
                                 }
                                 else
                                 {
-                                    tempVulnerability.See_also = currentCves + Environment.NewLine + xref.Trim();
+                                    tempVulnerability.See_also = currentSeeAlso + Environment.NewLine + xref.Trim();
                                 }
                             }
                             // InvariantCulture keeps "7.5" parsing as 7.5 on locales that use a
@@ -192,8 +185,7 @@ namespace DrateZa.Parsers
                 // Runs after all results are grouped, because hostnames can only be attached to
                 // Host objects that already exist. Matching is on Host_ip, which new hosts copy
                 // from the result's host text.
-                foreach (XElement host in (from host in oOpenVasXMLDoc.Descendants("host")
-                                           select host).ToList())
+                foreach (XElement host in oOpenVasXMLDoc.Descendants("host").ToList())
                 {
                     foreach (XElement detail in host.Elements("detail"))
                     {
