@@ -172,11 +172,11 @@ namespace DrateZa
                 {
                     outputWord = true;
                     outputFile = true;
-                    string worddArguments = argument.Replace("/OW:", "");
+                    string wordArguments = argument.Replace("/OW:", "");
                     // The format is target#template, split at the first '#'. A value without '#'
                     // throws here.
-                    targetWord = worddArguments.Substring(0,worddArguments.IndexOf('#'));
-                    templateWord = worddArguments.Substring(worddArguments.IndexOf('#') + 1);
+                    targetWord = wordArguments.Substring(0,wordArguments.IndexOf('#'));
+                    templateWord = wordArguments.Substring(wordArguments.IndexOf('#') + 1);
                 }
                 // The whole argument is "/NW", so a path holding the letters NW does not count.
                 if (argument == "/NW")

@@ -61,17 +61,17 @@ namespace DrateZa.Cons
 
                 // A non-empty status is printed instead of the count, but the returned hosts are
                 // still added.
-                List<Host> tempHosts2 = np.parseNessusFile(out status, true, true, true, true, true);
+                List<Host> fileHosts = np.parseNessusFile(out status, true, true, true, true, true);
                 if (status == string.Empty)
                 {
-                    Console.WriteLine("File: " + fileName + " read. Identified " + tempHosts2.Count() + " hosts.");
+                    Console.WriteLine("File: " + fileName + " read. Identified " + fileHosts.Count() + " hosts.");
                 }
                 else
                 {
                     Console.WriteLine(status);
                 }
 
-                tempHosts.AddRange(tempHosts2);
+                tempHosts.AddRange(fileHosts);
             }
 
 

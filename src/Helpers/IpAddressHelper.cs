@@ -20,7 +20,7 @@ namespace DrateZa.Helpers
             {
                 return 0;
             }
-            return (uint)(bytes[0] << 24 | bytes[1] << 16 | bytes[2] << 8 | bytes[3]); ;
+            return (uint)(bytes[0] << 24 | bytes[1] << 16 | bytes[2] << 8 | bytes[3]);
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace DrateZa.Helpers
             {
                 if (IPAddress.TryParse(ipAddress, out IPAddress ip))
                 {
-                    return IpAddressHelper.ToInteger(IPAddress.Parse(ipAddress));
+                    return IpAddressHelper.ToInteger(ip);
                 }
                 else
                     return 0;
@@ -103,15 +103,7 @@ namespace DrateZa.Helpers
                         select x;
 
 
-                List<String> ips1 = v.ToList();
-
-                List<String> ips2 = s.ToList();
-
-                List<String> ipsAll = ips1.Concat(ips2).ToList();
-
-
-
-                return ipsAll;
+                return v.Concat(s).ToList();
             }
             catch (Exception ex)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using System.Collections.ObjectModel;
 
 namespace DrateZa.Helpers
 {
@@ -16,14 +15,11 @@ namespace DrateZa.Helpers
             try
             {
                 errorMessage = string.Empty;
-                Workspace workspace = new Workspace();
                 // The using block closes the file before returning, including when deserialization
                 // throws.
                 using (TextReader textReader = new StreamReader(fileName))
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(Workspace));
-                    ObservableCollection < Host > hosts = new ObservableCollection<Host>();
-
                     return (Workspace)xmlSerializer.Deserialize(textReader);
                 }
             }

@@ -70,9 +70,7 @@ namespace DrateZa.Plugins
         {
             try
             {
-                string result;
-                result = File.ReadAllText(Path.Combine(folderAppDataLocalJalvaTor, "pluginlog.txt"));
-                return result;
+                return File.ReadAllText(Path.Combine(folderAppDataLocalJalvaTor, "pluginlog.txt"));
             }
             catch (Exception ex)
             {
