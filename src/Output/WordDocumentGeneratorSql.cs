@@ -363,14 +363,13 @@ namespace DrateZa.Output
                                 }
 
                                 Log.log.Debug("Where clause " + repeatSelectorTemp + ".");
-                                List<HostVulnerabilityItem> tempHostVulnerabilityItems = new List<HostVulnerabilityItem>(hostVulnerabilityItems);
                                 // Nested controls inside Content are transformed against only the
                                 // rows for this repeat value.
-                                tempHostVulnerabilityItems = databaseHandler.GetHostVulnerabilityItems(repeatSelectorTemp, hostVulnerabilityItems);
+                                List<HostVulnerabilityItem> tempHostVulnerabilityItems = databaseHandler.GetHostVulnerabilityItems(repeatSelectorTemp, hostVulnerabilityItems);
 
                                 Log.log.Debug("Query retuned " + tempHostVulnerabilityItems.Count() + " rows.");
-                                var xx = selectionRepeatContent.Element(w + "sdtContent").Elements().Select(e => Transform(wordDoc, e, tempHostVulnerabilityItems, databaseHandler, AddNewLineAfterTableRowsContentType)).ToList();
-                                repeats.Add(xx);
+                                var repeatContent = selectionRepeatContent.Element(w + "sdtContent").Elements().Select(e => Transform(wordDoc, e, tempHostVulnerabilityItems, databaseHandler, AddNewLineAfterTableRowsContentType)).ToList();
+                                repeats.Add(repeatContent);
                             }
                             // A list of lists is returned. XElement construction flattens nested
                             // enumerables, so every repetition's elements take the place of this
@@ -406,10 +405,9 @@ namespace DrateZa.Output
                                     repeatSelectorWithWhereClause = repeatSelectorTemp + repeatWhereClause + " AND " + columnNameForTestQuery;
                                 }
 
-                                List<HostVulnerabilityItem> tempHostVulnerabilityItems = new List<HostVulnerabilityItem>(hostVulnerabilityItems);
-                                tempHostVulnerabilityItems = databaseHandler.GetHostVulnerabilityItems(repeatSelectorWithWhereClause, hostVulnerabilityItems);
-                                        var xx = selectionRepeatContent.Element(w + "sdtContent").Elements().Select(e => Transform(wordDoc, e, tempHostVulnerabilityItems, databaseHandler, AddNewLineAfterTableRowsContentType)).ToList();
-                                        repeats.Add(xx);
+                                List<HostVulnerabilityItem> tempHostVulnerabilityItems = databaseHandler.GetHostVulnerabilityItems(repeatSelectorWithWhereClause, hostVulnerabilityItems);
+                                        var repeatContent = selectionRepeatContent.Element(w + "sdtContent").Elements().Select(e => Transform(wordDoc, e, tempHostVulnerabilityItems, databaseHandler, AddNewLineAfterTableRowsContentType)).ToList();
+                                        repeats.Add(repeatContent);
                             }
                             return repeats;
                         }
@@ -453,7 +451,6 @@ namespace DrateZa.Output
                                 // the prototype for every data row, so the template table needs at
                                 // least two rows.
                                 var protoRow = protoTable.Elements(w + "tr").Skip(1).FirstOrDefault();
-                                var protoCell = protoTable.Elements(w + "tr").Skip(1).FirstOrDefault();
                                 XElement newTable = new XElement(w + "tbl",
                                     protoTable.Elements().Where(e => e.Name != w + "tr"),
                                     protoTable.Elements(w + "tr").FirstOrDefault(),
@@ -747,8 +744,7 @@ namespace DrateZa.Output
                                             currentCellNumber++;
                                             String currentRepeatSelector = repeatSelector + repeatWhereClauses[currentRowNumber] + " " + repeatTail;
                                             Log.log.Debug("Current row selector " + currentRepeatSelector + ".");
-                                            List<HostVulnerabilityItem> vulnerabilityItemsTemp = new List<HostVulnerabilityItem>();
-                                            vulnerabilityItemsTemp = databaseHandler.GetHostVulnerabilityItems(currentRepeatSelector, hostVulnerabilityItems);
+                                            List<HostVulnerabilityItem> vulnerabilityItemsTemp = databaseHandler.GetHostVulnerabilityItems(currentRepeatSelector, hostVulnerabilityItems);
                                             Log.log.Debug("Query returned " + vulnerabilityItemsTemp.Count() + " rows.");
                                             string readOneResult = databaseHandler.ReadOne(cellText, vulnerabilityItemsTemp);
                                             return new XElement(w + "tc",
@@ -781,7 +777,6 @@ namespace DrateZa.Output
                             String match = GetContentControlContents(GetContentControlByTag(element, "Match"));
 
                             XElement content = GetContentControlByTag(element, "Content");
-                            List<HostVulnerabilityItem> vulnerabilityItemsTemp = new List<HostVulnerabilityItem>();
 
                             string query = databaseHandler.ReadOne(contentControlSelector, hostVulnerabilityItems);
                             // Only the "NOT_EMPTY" match is handled. Any other value, or an empty
@@ -817,15 +812,12 @@ namespace DrateZa.Output
 
                             String title = GetContentControlContents(GetContentControlByTag(element,"Title"));
 
-                            DataTable tableData = null;
-
-                            tableData = databaseHandler.GetSqlQueryResults(contentControlSelector, hostVulnerabilityItems);
+                            DataTable tableData = databaseHandler.GetSqlQueryResults(contentControlSelector, hostVulnerabilityItems);
                             var dataRowCollection = tableData.AsEnumerable().ToList();
                             Log.log.Debug("Query returned " + dataRowCollection.Count + " rows.");
                             List<string> columnNames = new List<string>();
                             foreach (System.Data.DataColumn column in tableData.Columns)
                             {
-                                var columnName = column.ColumnName;
                                 columnNames.Add(column.ColumnName);
                             }
 
@@ -888,7 +880,6 @@ namespace DrateZa.Output
                             List<string> columnNames = new List<string>();
                             foreach (System.Data.DataColumn column in tableData.Columns)
                             {
-                                var columnName = column.ColumnName;
                                 columnNames.Add(column.ColumnName);
                             }
 
@@ -944,7 +935,6 @@ namespace DrateZa.Output
                         //*****************************************************
                         else
                         {
-                            string.Concat("The Content Control: " + ccText + " is not recognized" + Environment.NewLine, "This content will not be processed correctly");
                             Log.log.Error("The Content Control: " + ccText + " is not recognized.");
                             return null;
                         }
@@ -975,8 +965,6 @@ namespace DrateZa.Output
 
         private static string GetContentControlContents(XElement contentControl)
         {
-            string result = string.Empty;
-
             try
             {
                 // All w:t texts are concatenated, so a selector that Word split across several

@@ -408,7 +408,7 @@ namespace DrateZa.Pages.Dashboard
                             // 2023/01/01 and a scan ending 2023-01-31 23:59:59 gives 30. A
                             // publication date after the scan end gives a negative age, which
                             // falls into the 30-days-or-newer band.
-                            vulnerability.Plugin_publication_date_days_old = (int)(endedDate.Date - publicationDate.Date).Days;
+                            vulnerability.Plugin_publication_date_days_old = (endedDate.Date - publicationDate.Date).Days;
                         }
                         else
                         {
@@ -678,7 +678,7 @@ namespace DrateZa.Pages.Dashboard
             AverageAgeMedium = Math.Round(sumOfDaysOldMediumSeverity / Math.Max(numberOfVulnerabilitiesMediumSeverity, 1), 1);
             AverageAgeLow = Math.Round(sumOfDaysOldLowSeverity / Math.Max(numberOfVulnerabilitiesLowSeverity, 1), 1);
             AverageAgeInformational = Math.Round(sumOfDaysOldInformationalSeverity / Math.Max(numberOfVulnerabilitiesInformationalSeverity, 1), 1);
-            AverageAgeAllSeverities = Math.Round((double)sumOfDaysOldAllSeverities / Math.Max(numberOfVulnerabilitiesAllSeverities, 1), 1);
+            AverageAgeAllSeverities = Math.Round(sumOfDaysOldAllSeverities / Math.Max(numberOfVulnerabilitiesAllSeverities, 1), 1);
 
             //Set newest
             NewestAgeInformational = newestAgeInformationalSeverity;
